@@ -13,6 +13,15 @@ using UnityEngine;
 namespace Culinary_Horizons
 {
     /// <summary>
+    /// What a crop buff raises: a plant's growth speed, or the chance of one bonus yield on a pick.
+    /// </summary>
+    public enum CropBuffType
+    {
+        GrowthSpeed,
+        BonusDropChance
+    }
+
+    /// <summary>
     /// Pairs a buff type with its fractional amount. Being a struct, each config's list holds its
     /// own copies.
     /// </summary>

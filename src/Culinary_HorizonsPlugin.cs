@@ -151,6 +151,8 @@ namespace Culinary_Horizons
             // banquet pieces NoConfig, so those pieces get no generated entries even when the
             // switch is on.
             BuildPiece.ConfigurationEnabled = EnableGeneratedConfigs;
+            ConfigVersionManager.Initialize(ModName, ModVersion, Config, ApplyAllConfigValuesAfterReset);
+            OldFilesCleanup.Run();
             
             // VFX
             PrefabManager.RegisterPrefab(CHV_assets, "fx_jarlshearth_add_food");

@@ -176,7 +176,7 @@ namespace Culinary_Horizons
             // used.
             if (__instance is Player player)
             {
-                LootSackSystem.OpenSack(player, inventory, item, lootTable);
+                LootSackSystem.OpenSack(player, inventory ?? player.GetInventory(), item, lootTable);
             }
 
             return false; // Never cook/eat a sack.
