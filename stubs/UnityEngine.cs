@@ -58,6 +58,7 @@ namespace UnityEngine
         }
 
         public void SetActive(bool value) => activeSelf = value;
+        public void SendMessage(string methodName) { foreach (Component c in m_components.ToList()) Message(c, methodName); }
         public T GetComponent<T>() => m_components.OfType<T>().FirstOrDefault();
 
         public T AddComponent<T>() where T : Component, new()
@@ -296,6 +297,8 @@ namespace UnityEngine
                     Component c = (Component)Activator.CreateInstance(FindType(typeName));
                     c.gameObject = go;
                     go.m_components.Add(c);
+                    // A placeholder item is named after its asset, as a placeholder effect is.
+                    if (c is ItemDrop drop) drop.m_itemData.m_shared.m_name = assetName;
                 }
                 asset = go;
             }
