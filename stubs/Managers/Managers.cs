@@ -300,7 +300,9 @@ namespace ServerSync
 
         /// <summary>False once a server's values have been applied: this machine is then a client.</summary>
         public bool IsSourceOfTruth { get; private set; } = true;
-        public bool IsLocked => _lockingEntry != null && Convert.ToInt32(_lockingEntry.BoxedValue) != 0;
+        /// <summary>On a client the server's lock value counts, not a local edit of it.</summary>
+        public bool IsLocked => _lockingEntry != null &&
+            Convert.ToInt32(_serverValues.TryGetValue(_lockingEntry, out object server) ? server : _lockingEntry.BoxedValue) != 0;
 
         public void AddLockingConfigEntry<T>(ConfigEntry<T> lockingConfig) where T : IConvertible => _lockingEntry = lockingConfig;
 

@@ -19,7 +19,7 @@ public static class TheGame
     public const string ModGUID = Culinary_HorizonsPlugin.Author + "." + Culinary_HorizonsPlugin.ModName;
     public static string ConfigFile => Path.Combine(ConfigPath, ModGUID + ".cfg");
 
-    private static readonly string[] VanillaItems = { "Bronze", "FineWood", "RoundLog", "BronzeNails", "Resin", "Tin", "CookedMeat", "Coal" };
+    private static readonly string[] VanillaItems = { "Bronze", "FineWood", "RoundLog", "BronzeNails", "Resin", "Tin", "CookedMeat", "Coal", "IronScrap" };
 
     static TheGame()
     {
