@@ -17,6 +17,7 @@ public static class TheGame
     public static GameObject Main { get; private set; }
     public static string ConfigPath { get; private set; }
     public const string ModGUID = Culinary_HorizonsPlugin.Author + "." + Culinary_HorizonsPlugin.ModName;
+    public static string LeftoverTranslations => Path.Combine(ConfigPath, "DistantOrigins", "Translations");
     public static string ConfigFile => Path.Combine(ConfigPath, ModGUID + ".cfg");
 
     private static readonly string[] VanillaItems = { "Bronze", "FineWood", "RoundLog", "BronzeNails", "Resin", "Tin", "CookedMeat", "Coal", "IronScrap" };
@@ -26,6 +27,9 @@ public static class TheGame
         ConfigPath = Path.Combine(Path.GetTempPath(), "culinary_horizons_tests_" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(ConfigPath);
         Paths.ConfigPath = ConfigPath;
+        // An older install's leftover translations, which the plug-in removes when it loads.
+        Directory.CreateDirectory(LeftoverTranslations);
+        File.WriteAllText(Path.Combine(LeftoverTranslations, "English.yml"), "old: text");
         Plugin = new GameObject("BepInEx_Manager").AddComponent<Culinary_HorizonsPlugin>();
 
         Main = new GameObject("_GameMain");
