@@ -192,7 +192,7 @@ public class SEMan
 {
     public static readonly int s_statusEffectWet = "Wet".GetStableHashCode();
     public readonly List<StatusEffect> m_statusEffects = new List<StatusEffect>();
-    private readonly Character m_character;
+    private Character m_character;
 
     public SEMan(Character character) { m_character = character; }
 

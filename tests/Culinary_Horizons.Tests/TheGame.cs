@@ -65,4 +65,14 @@ public static class TheGame
     public static void Start() { }
 
     public static GameObject Item(string name) => ObjectDB.instance.GetItemPrefab(name);
+    public static ItemDrop.ItemData Data(string name) => Item(name).GetComponent<ItemDrop>().m_itemData;
+
+    /// <summary>A new local player, as the game spawns one.</summary>
+    public static Player NewPlayer()
+    {
+        GameObject go = new GameObject("Player");
+        go.AddComponent<ZNetView>();
+        go.AddComponent<ZSyncAnimation>();
+        return Player.m_localPlayer = go.AddComponent<Player>();
+    }
 }
