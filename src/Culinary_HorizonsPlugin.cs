@@ -1351,10 +1351,13 @@ namespace Culinary_Horizons
             Config.Save();
         }
         
+        private FileSystemWatcher? _configWatcher;
+
         private void SetupWatcher()
         {
             // Watches the BepInEx config folder, filtered to this mod's file name only.
-            FileSystemWatcher watcher = new(BepInEx.Paths.ConfigPath, ConfigFileName);
+            // Held in a field so the watcher is not collected while the plug-in lives.
+            FileSystemWatcher watcher = _configWatcher = new(BepInEx.Paths.ConfigPath, ConfigFileName);
             // Changed, Created and Renamed all trigger a reload. Deletion is not subscribed. A
             // single save can raise more than one Changed event, and each one reloads.
             watcher.Changed += ReadConfigValues;

@@ -1,6 +1,7 @@
 using BepInEx;
 using Culinary_Horizons;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -20,7 +21,7 @@ public static class TheGame
     public static string LeftoverTranslations => Path.Combine(ConfigPath, "DistantOrigins", "Translations");
     public static string ConfigFile => Path.Combine(ConfigPath, ModGUID + ".cfg");
 
-    private static readonly string[] VanillaItems = { "Bronze", "FineWood", "RoundLog", "BronzeNails", "Resin", "Tin", "CookedMeat", "Coal", "IronScrap" };
+    private static readonly string[] VanillaItems = { "Bronze", "FineWood", "RoundLog", "BronzeNails", "Resin", "Tin", "CookedMeat", "Coal", "IronScrap", "RawMeat", "DeerMeat", "BjornMeat" };
 
     static TheGame()
     {
@@ -53,12 +54,14 @@ public static class TheGame
             ItemDrop drop = item.AddComponent<ItemDrop>();
             drop.m_itemData.m_shared.m_name = "$item_" + name.ToLower();
             drop.m_itemData.m_dropPrefab = item;
+            drop.m_itemData.m_shared.m_maxStackSize = 50;
             if (name is "Hammer" or "Feaster") drop.m_itemData.m_shared.m_buildPieces = item.AddComponent<PieceTable>();
             db.m_items.Add(item);
         }
         scene.Awake();
         db.Awake();
         Terminal.InitTerminal();
+        MonoBehaviour.RunFrame();
     }
 
     /// <summary>Runs the static start once; every test calls it first.</summary>
@@ -70,6 +73,7 @@ public static class TheGame
     /// <summary>A new local player, as the game spawns one.</summary>
     public static Player NewPlayer()
     {
+        if (Player.m_localPlayer != null) Object.Destroy(Player.m_localPlayer.gameObject);
         GameObject go = new GameObject("Player");
         go.AddComponent<ZNetView>();
         go.AddComponent<ZSyncAnimation>();
