@@ -1538,10 +1538,13 @@ namespace Culinary_Horizons
         // sizing (min 8, max original) so the long names fit. On any tool switch
         // we restore the vanilla values.
         // =========================================================================
-        [HarmonyPatch(typeof(Hud), nameof(Hud.UpdatePieceList))]
-        [HarmonyPatch(typeof(Hud), nameof(Hud.OnLeftClickCategory))]
+        [HarmonyPatch]
         public static class PieceCategoryTabTextFix
         {
+            // Lib.Harmony merges several class-level HarmonyPatch attributes into one target, so
+            // both Hud methods are named here.
+            static IEnumerable<MethodBase> TargetMethods() => new[] { AccessTools.Method(typeof(Hud), nameof(Hud.UpdatePieceList)), AccessTools.Method(typeof(Hud), nameof(Hud.OnLeftClickCategory)) };
+
             /// <summary>
             /// Matched with Contains on each tab text. "Forgotten Recipes" matches both of the
             /// first two strings, "Enhanced Foods" matches the third, and the Banquets and Farming

@@ -63,7 +63,9 @@ public class ConfigTests
     public void A_failed_reload_is_caught()
     {
         TheGame.Start();
-        using FileStream locked = new FileStream(TheGame.ConfigFile, FileMode.Open, FileAccess.ReadWrite, FileShare.None);
+        FileStream locked = null;
+        SpinWait.SpinUntil(() => { try { locked = new FileStream(TheGame.ConfigFile, FileMode.Open, FileAccess.ReadWrite, FileShare.None); } catch (IOException) { } return locked != null; }, TimeSpan.FromSeconds(10));
+        using FileStream _ = locked;
         Assert.Throws<IOException>(() => TheGame.Plugin.Config.Reload());
         AccessTools.Method(typeof(Culinary_HorizonsPlugin), "ReadConfigValues")
             .Invoke(TheGame.Plugin, new object[] { null, new FileSystemEventArgs(WatcherChangeTypes.Changed, TheGame.ConfigPath, TheGame.ModGUID + ".cfg") });
