@@ -139,4 +139,33 @@ public class FoodTests
             ObjectDB.instance.m_StatusEffects.Remove(wet);
         }
     }
+
+    [Fact]
+    public void Item_extras_show_before_its_effect_in_the_tooltip_and_count_while_equipped()
+    {
+        TheGame.Start();
+        ExtraStatEntry eitr = new ExtraStatEntry("Resin", ExtraStatType.Eitr, 10f, ExtraSourceType.ItemDrop);
+        ExtraStatEntry haste = new ExtraStatEntry("Resin", ExtraStatType.AttackSpeed, 20f, 15f, ExtraSourceType.ItemDrop);
+        ExtraStatsConfig.AddRange(new[] { eitr, haste });
+        ItemDrop.ItemData resin = TheGame.Data("Resin");
+        resin.m_shared.m_equipStatusEffect = FoodSetManager.CreateStatBonus("se_test_sticky", "Sticky hands", null);
+        try
+        {
+            string tooltip = Localization.instance.Localize(ItemDrop.ItemData.GetTooltip(resin, 1, false, 0f));
+            Assert.EndsWith("\nEitr: <color=#8686ee>+10</color>\nAttack speed: <color=orange>+15%</color>\n\nSticky hands", tooltip);
+
+            Player player = TheGame.NewPlayer();
+            ItemDrop.ItemData worn = resin.Clone();
+            worn.m_equipped = true;
+            player.GetInventory().AddItem(worn);
+            player.GetTotalFoodValue(out _, out _, out float total);
+            Assert.Equal(10f, total);
+        }
+        finally
+        {
+            ExtraStatsConfig.Remove(eitr);
+            ExtraStatsConfig.Remove(haste);
+            resin.m_shared.m_equipStatusEffect = null;
+        }
+    }
 }
