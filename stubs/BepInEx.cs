@@ -2,12 +2,14 @@
 // the plug-in calls. ConfigFile reads and writes a real .cfg file in BepInEx's text format.
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using BepInEx.Configuration;
 using BepInEx.Logging;
 
@@ -49,13 +51,21 @@ namespace BepInEx
 
     public static class ThreadingHelper
     {
-        /// <summary>Runs a watcher's events at once, on the watcher's thread.</summary>
-        public static ISynchronizeInvoke SynchronizingObject { get; } = new DirectInvoke();
+        /// <summary>Queues a call from another thread; the engine's frame runs the queue on the main thread.</summary>
+        public static ISynchronizeInvoke SynchronizingObject { get; } = new MainThreadQueue();
 
-        private sealed class DirectInvoke : ISynchronizeInvoke
+        private static readonly ConcurrentQueue<(Delegate, object[])> s_queued = new ConcurrentQueue<(Delegate, object[])>();
+
+        internal static void RunQueued()
         {
-            public bool InvokeRequired => false;
-            public IAsyncResult BeginInvoke(Delegate method, object[] args) => throw new NotSupportedException();
+            while (s_queued.TryDequeue(out (Delegate method, object[] args) call)) call.method.DynamicInvoke(call.args);
+        }
+
+        private sealed class MainThreadQueue : ISynchronizeInvoke
+        {
+            private readonly Thread _main = Thread.CurrentThread;
+            public bool InvokeRequired => Thread.CurrentThread != _main;
+            public IAsyncResult BeginInvoke(Delegate method, object[] args) { s_queued.Enqueue((method, args)); return null; }
             public object EndInvoke(IAsyncResult result) => throw new NotSupportedException();
             public object Invoke(Delegate method, object[] args) => method.DynamicInvoke(args);
         }

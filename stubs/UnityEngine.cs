@@ -136,10 +136,12 @@ namespace UnityEngine
             return c;
         }
 
-        /// <summary>Stand-in for the engine's frame: advances every running coroutine one step.</summary>
+        /// <summary>Stand-in for the engine's frame: runs the calls queued for the main thread, then
+        /// advances every running coroutine one step.</summary>
         public static void RunFrame()
         {
             Time.frameCount++;
+            BepInEx.ThreadingHelper.RunQueued();
             foreach (Coroutine c in s_running.ToList())
                 if (!c.Routine.MoveNext()) s_running.Remove(c);
         }

@@ -1,5 +1,6 @@
 using BepInEx.Configuration;
 using HarmonyLib;
+using UnityEngine;
 using Xunit;
 using static Culinary_Horizons.Culinary_HorizonsPlugin;
 
@@ -48,7 +49,7 @@ public class ConfigTests
             string text = File.ReadAllText(TheGame.ConfigFile);
             File.WriteAllText(TheGame.ConfigFile, text.Replace("Enable Log Output = False", "Enable Log Output = True")
                 .Replace("Plugin.cs Logs = False", "Plugin.cs Logs = True"));
-            SpinWait.SpinUntil(() => IsLogEnabled(LogCategory.Plugin), TimeSpan.FromSeconds(10));
+            SpinWait.SpinUntil(() => { MonoBehaviour.RunFrame(); return IsLogEnabled(LogCategory.Plugin); }, TimeSpan.FromSeconds(10));
             Assert.True(IsLogEnabled(LogCategory.Plugin));
         }
         finally
