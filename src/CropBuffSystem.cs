@@ -209,7 +209,7 @@ namespace Culinary_Horizons
                 bonus += 1;
                 __instance.m_bonusEffect.Create(
                     __instance.transform.position,
-                    Quaternion.identity, null, 1f, -1, Player.m_localPlayer.GetZDOID());
+                    Quaternion.identity, null, 1f, -1, Player.m_localPlayer != null ? Player.m_localPlayer.GetZDOID() : default);
             }
         }
     }

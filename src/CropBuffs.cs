@@ -223,7 +223,7 @@ namespace Culinary_Horizons
             {
                 bonus += 1;
                 // Plays the pickable's own bonus effect at its position to show the extra yield.
-                __instance.m_bonusEffect.Create(__instance.transform.position, Quaternion.identity, null, 1f, -1, Player.m_localPlayer.GetZDOID());
+                __instance.m_bonusEffect.Create(__instance.transform.position, Quaternion.identity, null, 1f, -1, Player.m_localPlayer != null ? Player.m_localPlayer.GetZDOID() : default);
             }
         }
     }

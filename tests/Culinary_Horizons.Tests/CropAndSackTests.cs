@@ -87,6 +87,30 @@ public class CropAndSackTests
     }
 
     [Fact]
+    public void A_pick_near_a_bonus_piece_with_no_local_player_still_gives_the_bonus_yield()
+    {
+        TheGame.Start();
+        Object.Destroy(TheGame.NewPlayer().gameObject);
+        Player.m_localPlayer = null;
+        CropBuffRegistry.Register("surebonuspiece", "test", 5f, new CropBuff(CropBuffType.BonusDropChance, 1f));
+        GameObject piece = new GameObject("surebonuspiece");
+        piece.transform.position = new Vector3(-500f, 0f, 0f);
+        piece.AddComponent<Piece>();
+        GameObject crop = new GameObject("Pickable_Carrot");
+        crop.transform.position = piece.transform.position;
+        crop.AddComponent<ZNetView>();
+        Pickable pickable = crop.AddComponent<Pickable>();
+        pickable.m_itemPrefab = TheGame.Item("RawMeat");
+        try
+        {
+            pickable.RPC_Pick(0L, 0);
+        }
+        finally { Object.Destroy(piece); }
+
+        Assert.Equal(2, ItemDrop.s_instances.Last(d => d.m_itemData.m_dropPrefab == pickable.m_itemPrefab).m_itemData.m_stack);
+    }
+
+    [Fact]
     public void Crop_tool_tooltip_and_console_show_only_bonus_drop_chance_buffs()
     {
         TheGame.Start();
