@@ -1923,7 +1923,7 @@ namespace Culinary_Horizons
             private static void Report(string item, string message)
             {
                 if (Reported.Add(item + message))
-                    Culinary_Horizons.Culinary_HorizonsPlugin.LogWarning(Culinary_HorizonsPlugin.LogCategory.Plugin, "[CookingStationAttachGuard] '" + item + "' " + message);
+                    LogWarning(LogCategory.Plugin, "[CookingStationAttachGuard] '" + item + "' " + message);
             }
         }
 
@@ -1983,12 +1983,12 @@ namespace Culinary_Horizons
             /// </summary>
             static void Postfix(CookingStation __instance, int i, string item, object[] __args)
             {
-                if (string.IsNullOrEmpty(item) || !Culinary_Horizons.Culinary_HorizonsPlugin.ProcessorStation.Is(__instance)) return;
-                int status = (int)__args[3]; // vanilla OutputStatus: 0=None,1=Done,2=Burned
-                if (status == 2) return;     // Burnt has its own burnt VFX, leave ours off/as-is
-                // Only status 0 counts as cooking. Done, status 1, turns the loop emission off,
-                // mutes the audio and enables the burst.
-                bool cooking = status == 0;
+                if (string.IsNullOrEmpty(item) || !ProcessorStation.Is(__instance)) return;
+                var status = (CookingStation.Status)__args[3];
+                if (status == CookingStation.Status.Burnt) return; // Burnt has its own burnt VFX, leave ours off/as-is
+                // Only NotDone counts as cooking. Done turns the loop emission off, mutes the
+                // audio and enables the burst.
+                bool cooking = status == CookingStation.Status.NotDone;
 
                 var emission = PsRef(__instance)[i].emission;  // m_ps[i] = the conveyor item's cook fx
                 emission.enabled = cooking;
@@ -2001,7 +2001,7 @@ namespace Culinary_Horizons
                 if (done != null && done.Length > 0)
                 {
                     var burst = done[i].emission;
-                    burst.enabled = (status == 1);
+                    burst.enabled = status == CookingStation.Status.Done;
                 }
             }
         }
@@ -2019,7 +2019,7 @@ namespace Culinary_Horizons
                 // For stations that are not processors, __state stays null and the finalizer does
                 // nothing.
                 __state = null;
-                if (!Culinary_Horizons.Culinary_HorizonsPlugin.ProcessorStation.Is(__instance)) return;
+                if (!ProcessorStation.Is(__instance)) return;
                 __state = __instance.m_cookingObject;          // animated working object
                 __instance.m_cookingObject = null;             // hide from game animation/sound
             }
