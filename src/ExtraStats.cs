@@ -169,8 +169,7 @@ public static class ExtraStats
         out bool wetImmune)
     {
         // The display value is computed and then thrown away; callers get only the real values.
-        float displayAttackSpeedPercent;
-        GetItemDropBonusesForPrefab(prefabName, out extraHp, out extraStamina, out extraEitr, out extraAttackSpeedPercent, out displayAttackSpeedPercent, out wetImmune);
+        GetItemDropBonusesForPrefab(prefabName, out extraHp, out extraStamina, out extraEitr, out extraAttackSpeedPercent, out _, out wetImmune);
     }
 
     static void GetStatusEffectBonuses(
@@ -234,8 +233,7 @@ public static class ExtraStats
         out float extraAttackSpeedPercent,
         out bool wetImmune)
     {
-        float displayAttackSpeedPercent;
-        GetStatusEffectBonuses(seRawName, out extraHp, out extraStamina, out extraEitr, out extraAttackSpeedPercent, out displayAttackSpeedPercent, out wetImmune);
+        GetStatusEffectBonuses(seRawName, out extraHp, out extraStamina, out extraEitr, out extraAttackSpeedPercent, out _, out wetImmune);
     }
 
     static string BuildExtraStatsTooltipBlock(float extraHp, float extraStamina, float extraEitr, float displayAttackSpeedPercent, bool wetImmune)
@@ -338,15 +336,13 @@ public static class ExtraStats
 
                         string prefab = item.m_dropPrefab.name; // clean prefab name like "foodmushroom_fried"
 
-                        float itemHp, st, ei, asp;
-                        bool imm;
                         GetItemDropBonusesForPrefab(
                             prefab,
-                            out itemHp,
-                            out st,
-                            out ei,
-                            out asp,
-                            out imm);
+                            out float itemHp,
+                            out float st,
+                            out float ei,
+                            out _,
+                            out _);
 
                         if (itemHp != 0f || st != 0f || ei != 0f)
                         {
@@ -372,15 +368,13 @@ public static class ExtraStats
 
                         string seRaw = se.name; // e.g. "foodcombo_blackforest_sweetenedsensation"
 
-                        float seHp, st, ei, asp;
-                        bool imm;
                         GetStatusEffectBonuses(
                             seRaw,
-                            out seHp,
-                            out st,
-                            out ei,
-                            out asp,
-                            out imm);
+                            out float seHp,
+                            out float st,
+                            out float ei,
+                            out _,
+                            out _);
 
                         if (seHp != 0f || st != 0f || ei != 0f)
                         {
@@ -446,16 +440,14 @@ public static class ExtraStats
                     $"q={qualityLevel}, crafting={crafting}, worldLevel={worldLevel}, " +
                     $"stackOverride={stackOverride}, appending={appending}");
 
-                float extraHp, extraStamina, extraEitr, extraAttSpeed, displayAttSpeed;
-                bool wetImmune;
                 GetItemDropBonusesForPrefab(
                     prefab,
-                    out extraHp,
-                    out extraStamina,
-                    out extraEitr,
-                    out extraAttSpeed,
-                    out displayAttSpeed,
-                    out wetImmune);
+                    out float extraHp,
+                    out float extraStamina,
+                    out float extraEitr,
+                    out _,
+                    out float displayAttSpeed,
+                    out bool wetImmune);
 
                 // This early exit skips the skill lookup and the three section tooltip builds for
                 // every item without configured extras.
@@ -577,16 +569,14 @@ public static class ExtraStats
 
                 DLogTooltip("SE GetTooltipString for " + seRaw + " (clean=" + clean + ")");
 
-                float extraHp, extraStamina, extraEitr, extraAttSpeed, displayAttSpeed;
-                bool wetImmune;
                 GetStatusEffectBonuses(
                     seRaw,
-                    out extraHp,
-                    out extraStamina,
-                    out extraEitr,
-                    out extraAttSpeed,
-                    out displayAttSpeed,
-                    out wetImmune);
+                    out float extraHp,
+                    out float extraStamina,
+                    out float extraEitr,
+                    out _,
+                    out float displayAttSpeed,
+                    out bool wetImmune);
 
                 if (extraHp == 0f && extraStamina == 0f && extraEitr == 0f && displayAttSpeed == 0f && !wetImmune)
                 {
@@ -725,9 +715,7 @@ public static class ExtraStats
                         if (item == null || item.m_dropPrefab == null) continue;
 
                         string prefab = item.m_dropPrefab.name; // clean prefab name like "foodmushroom_fried"
-                        float hp, st, ei, asp;
-                        bool wetImmune;
-                        GetItemDropBonusesForPrefab(prefab, out hp, out st, out ei, out asp, out wetImmune);
+                        GetItemDropBonusesForPrefab(prefab, out _, out _, out _, out float asp, out _);
 
                         if (asp != 0f)
                         {
@@ -747,9 +735,7 @@ public static class ExtraStats
                     if (se == null) continue;
 
                     string seRaw = se.name; // e.g. "foodcombo_blackforest_sweetenedsensation"
-                    float hp, st, ei, asp;
-                    bool wetImmune;
-                    GetStatusEffectBonuses(seRaw, out hp, out st, out ei, out asp, out wetImmune);
+                    GetStatusEffectBonuses(seRaw, out _, out _, out _, out float asp, out _);
 
                     if (asp != 0f)
                     {
@@ -1105,15 +1091,13 @@ public static class ExtraStats
                         if (item == null || item.m_dropPrefab == null) continue;
 
                         string prefab = item.m_dropPrefab.name;
-                        float hp, st, ei, asp;
-                        bool wetImmune;
                         GetItemDropBonusesForPrefab(
                             prefab,
-                            out hp,
-                            out st,
-                            out ei,
-                            out asp,
-                            out wetImmune);
+                            out _,
+                            out _,
+                            out _,
+                            out _,
+                            out bool wetImmune);
 
                         if (wetImmune)
                         {
@@ -1133,15 +1117,13 @@ public static class ExtraStats
                     if (seBase == null) continue;
 
                     string seRaw = seBase.name;
-                    float hp, st, ei, asp;
-                    bool wetImmune;
                     GetStatusEffectBonuses(
                         seRaw,
-                        out hp,
-                        out st,
-                        out ei,
-                        out asp,
-                        out wetImmune);
+                        out _,
+                        out _,
+                        out _,
+                        out _,
+                        out bool wetImmune);
 
                     if (wetImmune)
                     {
