@@ -198,8 +198,8 @@ namespace Culinary_Horizons
         public static bool ShouldShowPrompt()
         {
             EnsureInitialized();
-            // Any difference, older or newer, triggers the prompt; case is ignored, so "1.2.0" and
-            // "1.2.0" in different casing count as handled.
+            // Any difference, older or newer, triggers the prompt; case is ignored, so "1.2.0-Beta"
+            // and "1.2.0-beta" count as the same version.
             return !string.Equals(_lastHandledVersion.Value, _modVersion, StringComparison.OrdinalIgnoreCase);
         }
 

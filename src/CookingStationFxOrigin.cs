@@ -270,7 +270,7 @@ namespace Culinary_Horizons
 		// Compares effect lists by reference identity.
 		private sealed class RefComparer : IEqualityComparer<EffectList>
 		{
-			public bool Equals(EffectList a, EffectList b) { return (object)a == (object)b; }
+			public bool Equals(EffectList a, EffectList b) { return ReferenceEquals(a, b); }
 			/// <summary>
 			/// RuntimeHelpers.GetHashCode gives the identity hash and ignores any override, which
 			/// matches the reference comparison in Equals.

@@ -16,7 +16,7 @@ namespace Culinary_Horizons
     /// Registers a per-item "+X% bonus crop yield chance" for specific weapons/tools. Call from your
     /// mod's own plugin Awake, e.g.
     ///
-    ///     CropToolRegistry.Register("TaperAxe", CropBuff.BonusDropChance(0.10f));
+    ///     CropToolRegistry.Register("TaperAxe", new CropBuff(CropBuffType.BonusDropChance, 0.10f));
     ///
     /// Only BonusDropChance buffs are supported; others are ignored with a warning. The bonus applies
     /// when the tool is held in either hand, and the item's hover tooltip shows it.
@@ -24,7 +24,7 @@ namespace Culinary_Horizons
     /// Changing the percentage:
     /// just call Register again with the new value - it overwrites the same entry, e.g.
     ///
-    ///     CropToolRegistry.Register("TaperAxe", CropBuff.BonusDropChance(0.25f));
+    ///     CropToolRegistry.Register("TaperAxe", new CropBuff(CropBuffType.BonusDropChance, 0.25f));
     ///
     /// Also useful for diagnosing at any time in-game: type "croptools" in the dev console to see
     /// the current held-tool bonus plus each registered prefab's resolution status.

@@ -16,8 +16,6 @@ using System.Runtime.CompilerServices;
 using UnityEngine;
 namespace Culinary_Horizons
 {
-    // =========================================================================
-
     internal static class ProcessorSlide
     {
         /// <summary>
