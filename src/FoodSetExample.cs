@@ -113,9 +113,8 @@ namespace Culinary_Horizons
         {
             if (__instance.m_raiseSkillModifier != 0f)
             {
-                // 999 is the value this tooltip shows as "All Skills"; any other value prints the
-                // enum name.
-                string skillName = (int)__instance.m_raiseSkill == 999 ? "All Skills" : __instance.m_raiseSkill.ToString();
+                // SkillType.All is shown as "All Skills"; any other value prints the enum name.
+                string skillName = __instance.m_raiseSkill == Skills.SkillType.All ? "All Skills" : __instance.m_raiseSkill.ToString();
                 // Trailing newlines are trimmed before each append so sections stay separated by
                 // exactly one blank line. The modifier is a fraction: 0.25 shows as +25%.
                 __result = __result.TrimEnd('\n') + $"\n\n{skillName} XP gain: <color=orange>+{__instance.m_raiseSkillModifier * 100f:0}%</color>";
